@@ -56,6 +56,7 @@ namespace VeltaLin
 
         public void Save()
         {
+            Directory.CreateDirectory(Path.GetDirectoryName(Filename));
             using (var fs = new FileStream(Filename + ".new", FileMode.Create, FileAccess.Write))
             {
                 var serializer = new XmlSerializer(GetType());

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -155,7 +154,6 @@ namespace VeltaLin
 
             Config config = Config.Load();
             config.LastCheckForUpdate = DateTime.Now;
-            Directory.CreateDirectory(Path.GetDirectoryName(Config.Filename));
             config.Save();
 
             OnUpdateDone?.Invoke();

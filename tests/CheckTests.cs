@@ -15,6 +15,12 @@ namespace ContosoUpdater.Tests
             AddProduct("paint", "Contoso Paint", "1.0.0");
             UseFeed("paint", "1.2.0");
             DateTime started = DateTime.Now.AddSeconds(-1);
+            // The first check on a machine, before the config's folder exists.
+            string configFolder = System.IO.Path.GetDirectoryName(Config.Filename);
+            if (System.IO.Directory.Exists(configFolder))
+            {
+                System.IO.Directory.Delete(configFolder, true);
+            }
 
             bool linkWhileChecking = true, barWhileChecking = false;
             // Subscribed before the window's own handler, so it sees the window as the check left it.

@@ -22,7 +22,6 @@ namespace ContosoUpdater.Tests
         {
             string original = AppSettings.Default.UpdateUrl;
             var config = new Config { LastCheckForUpdate = new System.DateTime(2026, 3, 4, 5, 6, 7) };
-            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(Config.Filename));
             config.Save();
             try
             {
