@@ -257,7 +257,7 @@ namespace VeltaLin
 
         private void dataGridView1_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
         {
-            if (this.dataGridView1.Columns[e.ColumnIndex].Name == "StatusIcon")
+            if (e.RowIndex >= 0 && this.dataGridView1.Columns[e.ColumnIndex].Name == "StatusIcon")
             {
                 Summary sum = DataList.ElementAt(e.RowIndex);
 

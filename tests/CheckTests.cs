@@ -42,6 +42,11 @@ namespace ContosoUpdater.Tests
                 Assert.Equal("Update available: 1.2.0", row.Cells["Status"].FormattedValue);
                 Assert.Equal("Download", row.Cells["action1Column"].FormattedValue);
                 Assert.Equal("Installed 1.0.0, available 1.2.0", form.DataList[0].ToolTipText);
+
+                // The grid formats the header cell too, with row index -1.
+                var header = new DataGridViewCellFormattingEventArgs(grid.Columns["StatusIcon"].Index, -1, null, typeof(System.Drawing.Image), new DataGridViewCellStyle());
+                Raise(grid, "OnCellFormatting", header);
+                Assert.Null(header.Value);
             }
 
             Assert.True(Config.Load().LastCheckForUpdate >= started);
